@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Collections;
 using System.Windows;
-using System.Windows.Controls.DataVisualization;
 
 namespace WPFSolution.CommonOperations
 {

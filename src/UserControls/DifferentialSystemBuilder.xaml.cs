@@ -105,10 +105,12 @@ namespace WPFSolution.UserControls
             double intStart = GetIntStart();
             double intStop = GetIntStop();
 
-            // Moves the start down to the stop, so a reversed interval becomes zero-width and the
-            // step becomes 0.
+            // Swaps reversed ends, so the interval keeps its width and the step stays positive.
             if (intStop < intStart)
+            {
                 fromTextBox.Text = intStop.ToString();
+                toTextBox.Text = intStart.ToString();
+            }
         }
 
         /// <summary>

@@ -50,12 +50,12 @@ namespace WPFSolution.UserControls
 		{
 			try
 			{
-				System.Collections.Hashtable hashtable = new System.Collections.Hashtable();
-				// The value is passed as text built with the current culture, so the parser must
-				// read that format. A null VariableName makes Add throw, which the catch reports
-				// as an error.
-				hashtable.Add(VariableName, varValue.ToString());
-				double result = _parser.Parse(this.expressionTextBox.Text, hashtable);
+				// The variable is passed as a number; its value object is kept and updated, since the
+				// parser caches parsed texts with the values they were parsed with. A null
+				// VariableName makes the lookup throw, which the catch reports as an error.
+				if (!_parser.Values.ContainsKey(VariableName)) _parser.Values.Add(VariableName, varValue);
+				((info.lundin.math.DoubleValue)_parser.Values[VariableName]).Value = varValue;
+				double result = _parser.Parse(this.expressionTextBox.Text);
 				// NaN is turned into an error so callers get null and not a silently invalid
 				// number.
 				if (Double.IsNaN(result))

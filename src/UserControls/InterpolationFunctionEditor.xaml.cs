@@ -18,7 +18,7 @@ namespace WPFSolution.UserControls
     {
         /// <summary>
         /// The interval width is computed once at construction from the XAML defaults (-1, 1, 101
-        /// points), giving 2 / 101.
+        /// points), giving 2 / 100.
         /// </summary>
         public InterpolationFunctionEditor()
         {
@@ -79,14 +79,13 @@ namespace WPFSolution.UserControls
             double b = GetIntStop();
             int numberOfPoints = GetNumberOfPoints();
 
-            // Width divides by the point count, not by the number of gaps; with a = -1, b = 1 and
-            // 101 points it is 2 / 101, about 0.0198.
-            intervalWidthTextBox.Text = ((b - a) / numberOfPoints).ToString();
+            // The grid's points - 1 gaps share the interval; with a = -1, b = 1 and 101 points the
+            // width is 2 / 100 = 0.02.
+            intervalWidthTextBox.Text = ((b - a) / (numberOfPoints - 1)).ToString();
         }
 
         /// <summary>
-        /// If the ends are reversed only the start is overwritten, so both ends become the old stop
-        /// value and the width comes out as zero.
+        /// If the ends are reversed they are swapped, so the interval keeps its width.
         /// </summary>
         private void NormalizeIntervalEnds()
         {
@@ -97,6 +96,7 @@ namespace WPFSolution.UserControls
             {
                 // На случай, если пользователь ввел сдуру - нормализуем
                 fromTextBox.Text = b.ToString();
+                toTextBox.Text = a.ToString();
             }
         }
 

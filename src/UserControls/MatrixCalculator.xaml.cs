@@ -11,7 +11,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 
 
-using System.Windows.Controls.DataVisualization;
 using System.Windows.Controls.DataVisualization.Charting;
 
 using NumericalData;
@@ -617,17 +616,16 @@ namespace WPFSolution.UserControls
             Action<OperationCanceledException> onCalculationCanceled = CalculationCanceled;
 
             IAsyncSolvable<DiagnosticsAnswer> method = MethodsComboBox.SelectedMethod;
-            // With no method selected, nothing starts, yet the status below still reports a
-            // calculation in progress.
+            // With no method selected, nothing starts and the status stays as it is.
             if (method != null)
             {
                 method.AsyncSolve(system, GetAccuracy(), startAtZero,
                                iterations, onAnswersObtained, onObtainingException,
                                onCalculationCanceled);
+                // The busy status is set after AsyncSolve returns; the callbacks each reset it
+                // with ChangeStatus("").
+                ChangeStatus("Calculating Result");
             }
-            // The busy status is set after AsyncSolve returns; the callbacks each reset it with
-            // ChangeStatus("").
-            ChangeStatus("Calculating Result");
         }
 
         /// <summary>

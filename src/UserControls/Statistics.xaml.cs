@@ -424,10 +424,10 @@ namespace WPFSolution.UserControls
             var first = new Points();
             var second = new Points();
 
-            // The bound stops at Count - 1, so the last measured dimension gets no variance point.
-            // Each band point is the average plus or minus the dispersion at the same index, which
-            // means dispValues must hold at least as many points as avgValues.
-            for (int i = 0; i < avgValues.Count - 1; i++)
+            // Every measured dimension gets a variance point. Each band point is the average plus or
+            // minus the dispersion at the same index, which means dispValues must hold at least as
+            // many points as avgValues.
+            for (int i = 0; i < avgValues.Count; i++)
             {
                 first.Add(new GraphEntities.Point(avgValues[i].X, avgValues[i].Y + dispValues[i].Y));
                 second.Add(new GraphEntities.Point(avgValues[i].X, avgValues[i].Y - dispValues[i].Y));
