@@ -22,12 +22,11 @@ namespace NumericalData.Interpolation.Data.Methods
         /// </summary>
         private readonly int _halfWidth;
 
-        /// <exception cref="ArgumentException">The container is not valid.</exception>
+        /// <summary>
+        /// Takes the grid of a valid container.
+        /// </summary>
         public StirlingFunction(ExpressionContainer container)
         {
-            if (!container.IsValid)
-                throw new ArgumentException("Can't interpolate: " + container.Status, "container");
-
             Points grid = container.Grid.Values;
             _values = grid.Select(point => point.Y).ToArray();
             _start = grid[0].X;
