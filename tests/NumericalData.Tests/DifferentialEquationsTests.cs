@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using NumericalData.DifferentialEquations.Data;
 using NumericalData.DifferentialEquations.Methods;
+using NumericalData.Interpolation.Data;
+using NumericalData.Interpolation.Data.Methods;
 using Xunit;
 
 namespace NumericalData.Tests
@@ -40,6 +42,20 @@ namespace NumericalData.Tests
             Assert.NotEmpty(reports);
             Assert.All(reports, e => Assert.True((double)e.UserState > 0));
             Assert.Equal(100, reports[reports.Count - 1].ProgressPercentage);
+        }
+
+        /// <summary>
+        /// The container the value comparison builds from the solution of equation 1, as
+        /// ODESystemEquationManipulatorControl does.
+        /// </summary>
+        private static ExpressionContainer ComparisonContainer(ODEAnswer answer, double from, double to)
+        {
+            GraphEntities.Points points = new GraphEntities.Points();
+            foreach (ODEPoint point in answer.OdeValues)
+            {
+                points.Add(new GraphEntities.Point(point.T, point.Y[0]));
+            }
+            return new ExpressionContainer("y1' = -y1", "t", from, to, new EquidistantPointsGrid(points), 5);
         }
 
         #endregion
@@ -105,9 +121,31 @@ namespace NumericalData.Tests
             AssertProgressEndsAtHundred(reports);
         }
 
+        [Fact]
+        public void ValueComparison_InterpolatesFixedStepAnswer()
+        {
+            ODEAnswer answer = new SevenOrderFelbergMethod(DecayProblem(1)).AsyncSolve(0.02, NewWorker(new List<ProgressChangedEventArgs>()));
+
+            ExpressionContainer container = ComparisonContainer(answer, 0, 1);
+
+            Assert.True(container.IsValid, container.Status);
+            Assert.Equal(Math.Exp(-0.537), new StirlingFunction(container).Invoke(0.537), 1e-10);
+        }
+
         #endregion
 
         #region Rules
+
+        [Fact]
+        public void ValueComparison_RefusesAdaptiveAnswersUnequalSteps()
+        {
+            ODEAnswer answer = new SevenOrderFelbergMethod(OscillatorProblem(10)).AsyncAdaptiveSolve(1, NewWorker(new List<ProgressChangedEventArgs>()), 1e-8);
+
+            ExpressionContainer container = ComparisonContainer(answer, 0, 10);
+
+            Assert.False(container.IsValid);
+            Assert.Contains("not equally spaced", container.Status);
+        }
 
         [Theory]
         [InlineData(new[] { "-y1", "y1" }, new[] { 1.0 }, 0.0, 1.0, "The system has 2 equations but 1 start values.")]
