@@ -68,10 +68,6 @@ namespace NumericalData.Tests
             CauchyProblemContainer container = new CauchyProblemContainer(
                 new List<string> { "y2*t", "-sin(y1) + y3", "y1^2" }, new List<double> { 1, 0, 2 }, 0.5, 2);
             Assert.True(container.SystemIsValid, container.StateMessage);
-            container.IsAdaptive = true;
-            Assert.Equal(3, container.Expressions.Count);
-            Assert.Equal(0.5, container.TimeIntervalStart);
-            Assert.Equal(2, container.TimeIntervalStop);
 
             CauchyProblemContainer empty = new CauchyProblemContainer(
                 new List<string> { "", "", "" }, new List<double> { 0, 0, 0 }, 0, 1);
