@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Markup;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using DialogResult = System.Windows.Forms.DialogResult;
 
@@ -22,6 +24,9 @@ namespace WPFSolution.UserControls
         /// </summary>
         public InterpolationFunctionEditor()
         {
+            // The bindings to the evaluator convert the boxes' text in this language, the one
+            // GUIManipulator reads and writes them in.
+            Language = XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag);
             InitializeComponent();
             CalculateIntervalWidth();
             // Both evaluator events are hooked here: history selection refills the interval

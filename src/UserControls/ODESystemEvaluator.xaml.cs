@@ -111,8 +111,8 @@ namespace WPFSolution.UserControls
             List<double> list = new List<double>(equationsPanel.Children.Count);
             foreach (var item in startValuesPanel.Children)
             {
-                // Start values are parsed directly, so text that does not parse as a double throws
-                // here.
+                // Start values are parsed directly: on losing focus, text that isn't a number was
+                // already rewritten as 0 and pushed to Expression.
                 list.Add(double.Parse((item as ODESystemEquation).Expression));
             }
             return list;
@@ -122,6 +122,8 @@ namespace WPFSolution.UserControls
         {
             TextBox box = (TextBox)sender;
             box.Text = CommonOperations.GUIManipulator.GetDoubleValue(box, 0, double.MaxValue, double.MinValue).ToString();
+            // The binding has already updated Expression from the old text on this LostFocus.
+            box.GetBindingExpression(TextBox.TextProperty).UpdateSource();
         }
 
         private void loadSystemFromFile_Click(object sender, RoutedEventArgs e)

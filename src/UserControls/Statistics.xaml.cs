@@ -88,8 +88,8 @@ namespace WPFSolution.UserControls
 
         /// <summary>
         /// This switches between idle and busy. Going to idle re-enables the inputs, resets the
-        /// status and progress, and collapses Cancel. Going to busy only disables the inputs and
-        /// sets a busy status. It does nothing before the group box exists.
+        /// status and progress, and collapses Cancel. Going to busy disables the inputs, sets a
+        /// busy status and shows Cancel. It does nothing before the group box exists.
         /// </summary>
         private void ToggleEnablenessParametersPanel()
         {
@@ -106,6 +106,7 @@ namespace WPFSolution.UserControls
                 {
                     CompareOptionsGroupBox.IsEnabled = false;
                     ChangeStatus("Busy, Calculating");
+                    CancelButton.Visibility = Visibility.Visible;
                 }
             }
 

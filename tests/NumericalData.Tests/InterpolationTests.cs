@@ -110,7 +110,7 @@ namespace NumericalData.Tests
         {
             string expression = string.Join("+", coefficients.Select((c, k) => string.Format(
                 CultureInfo.InvariantCulture, "({0})*x^{1}", c, k)));
-            var container = new ExpressionContainer(expression, "x", -2, 3, 4 * order, order);
+            var container = new ExpressionContainer(expression, "x", -2, 3, 4 * order + 1, order);
             Assert.True(container.IsValid, container.Status);
             InterpolatedFunction function = new StirlingMethod().ExecuteFunction(container);
 
@@ -124,7 +124,7 @@ namespace NumericalData.Tests
 
         [Theory]
         [InlineData("x", 1, -1, 101, 3, "reversed")]
-        [InlineData("x", -1, 1, 11, 3, "at least 12")]
+        [InlineData("x", -1, 1, 12, 3, "more than 12")]
         [InlineData("x", -1, 1, 101, 0, "order")]
         [InlineData("sin(x", -1, 1, 101, 3, "evaluate")]
         [InlineData("1/x", 0, 1, 101, 3, "not finite")]

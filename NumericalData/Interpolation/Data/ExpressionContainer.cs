@@ -102,9 +102,10 @@ namespace NumericalData.Interpolation.Data
                 return string.Format("Interval from {0} to {1} is empty or reversed", IntervalStart, IntervalStop);
             if (MethodOrder < 1)
                 return string.Format("Method order {0} is less than 1", MethodOrder);
-            // The interpolated charts leave out 2 * order points at each end of the grid.
-            if (pointsNumber < 4 * MethodOrder)
-                return string.Format("Grid has {0} points, method order {1} needs at least {2}",
+            // The interpolated charts leave out 2 * order points at each end of the grid, so
+            // at least one must be left between them.
+            if (pointsNumber <= 4 * MethodOrder)
+                return string.Format("Grid has {0} points, method order {1} needs more than {2}",
                                      pointsNumber, MethodOrder, 4 * MethodOrder);
             return null;
         }
