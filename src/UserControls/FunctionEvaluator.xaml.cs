@@ -207,11 +207,15 @@ namespace WPFSolution.UserControls
         private void OperateExpression()
         {
             ExpressionContainer expression;
-            // The text is first built with the current interval, points and order; only if that is
+            // A grid loaded from file stays current while the text box shows its name. Otherwise
+            // the text is first built with the current interval, points and order; only if that is
             // invalid does a history entry with the same text stand in.
             // TryCreateExpressionFromText always assigns the out value, so the ref call never sees
             // null.
-            if (!TryCreateExpressionFromText(out expression))
+            if (CurrentExpression != null && CurrentExpression.LoadedFromFile &&
+                CurrentExpression.Expression == expressionTextBox.Text)
+                expression = CurrentExpression;
+            else if (!TryCreateExpressionFromText(out expression))
                 if (!TryLoadFromTextBox(ref expression))
                 {
                     // error
@@ -264,9 +268,8 @@ namespace WPFSolution.UserControls
             {
                 Historiate(exp);
                 LoadExpressionInfo(exp);
-                // LoadExpressionInfo has just put the grid's text into the text box, so this pass
-                // evaluates that text with the current settings, falling back to the matching
-                // history entry.
+                // LoadExpressionInfo has just put the grid's name into the text box, so this pass
+                // keeps the loaded grid current and refills the settings from it.
                 OperateExpression();
                 return true;
             }

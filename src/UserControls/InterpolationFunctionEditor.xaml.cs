@@ -120,7 +120,7 @@ namespace WPFSolution.UserControls
                 openFile.Title = "Load Grid From File";
                 // DefaultExt is not unipue field, there are multiple default types, that are understandable by loading reader
                 openFile.DefaultExt = ".txt, .csv"; // Default file extension
-                openFile.Filter = "Text files|*.csv"; // Filter files by extension
+                openFile.Filter = "Text files|*.csv;*.txt"; // Filter files by extension
                 DialogResult result = openFile.ShowDialog();
 
                 if (result == DialogResult.OK)

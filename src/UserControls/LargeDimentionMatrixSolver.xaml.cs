@@ -127,8 +127,8 @@ namespace WPFSolution.UserControls
 
 		private void ChangeStatus(string newStatus)
 		{
-			// Any non-empty text marks the control busy, including "Calculated!", which
-			// SetCalculationStatus writes after the panel re-enables.
+			// Any non-empty text marks the control busy, so when the panel re-enables
+			// "Calculated!" is written first and the empty string after it.
 			if (newStatus == "")
 			{
 				StatusString = "Large Matrix Solver Control Is Ready";
@@ -153,8 +153,8 @@ namespace WPFSolution.UserControls
 				if (MatrixOptionsGroupBox.IsEnabled == false)
 				{
 					MatrixOptionsGroupBox.IsEnabled = true;
-					ChangeStatus("");
 					SetCalculationStatus("Calculated!");
+					ChangeStatus("");
 					ProcessStatusGroupBox.Visibility = Visibility.Hidden;
 					CancelButton.Visibility = Visibility.Hidden;
 					SolveButton.Visibility = Visibility.Visible;

@@ -98,8 +98,8 @@ namespace WPFSolution.UserControls
             // Result is left null and no tabs are created.
             ODEAnswer answer = e.Result as ODEAnswer;
 
-            // Detaches the DoWork handler first, so a later run on the same worker runs only its
-            // own handler.
+            // Detaches this control's handlers first, so a later run on the same worker runs and
+            // reports only to its own control.
             ReNewWorker();
 
             if (answer != null && !e.Cancelled)
@@ -150,9 +150,12 @@ namespace WPFSolution.UserControls
         private void ReNewWorker()
         {
              // Removing a handler that is not attached does nothing, so both can be removed
-             // whichever mode ran.
+             // whichever mode ran. The result and progress handlers go too, so a later control on
+             // the same worker is the only one that gets its reports.
              _worker.DoWork -= WorkerDoSimpleAsync;
              _worker.DoWork -= WorkerDoAdaptiveAsync;
+             _worker.RunWorkerCompleted -= WorkerRunWorkerCompleted;
+             _worker.ProgressChanged -= WorkerProgressChanged;
         }
         #endregion
 
