@@ -60,8 +60,6 @@ namespace NumericalData.Tests
 
         #endregion
 
-        #region Jobs
-
         [Fact]
         public void SolveButton_AcceptsValidSystem_AndRefusesTheBuildersDefaultOne()
         {
@@ -127,10 +125,6 @@ namespace NumericalData.Tests
             Assert.True(container.IsValid, container.Status);
             Assert.Equal(Math.Exp(-0.537), new StirlingFunction(container).Invoke(0.537), 1e-10);
         }
-
-        #endregion
-
-        #region Rules
 
         [Fact]
         public void ValueComparison_RefusesAdaptiveAnswersUnequalSteps()
@@ -203,7 +197,5 @@ namespace NumericalData.Tests
             Assert.Throws<ArithmeticException>(() =>
                 new SevenOrderFelbergMethod(container).AsyncAdaptiveSolve(0.1, NewWorker(new List<ProgressChangedEventArgs>()), 1e-6));
         }
-
-        #endregion
     }
 }

@@ -11,8 +11,6 @@ namespace NumericalData.Tests
 {
     public class InterpolationTests
     {
-        #region Jobs
-
         [Fact]
         public void TypedFunction_GivesTheThreeCharts()
         {
@@ -99,10 +97,6 @@ namespace NumericalData.Tests
             Assert.Equal(Math.Exp(-2.95), function.Invoke(2.95), 7);
         }
 
-        #endregion
-
-        #region Rules
-
         [Theory]
         [InlineData(3, new[] { -1.0, 1.0, -2.0, 1.0 })]
         [InlineData(4, new[] { 0.5, 1.0, 0.0, -3.0, 1.0 })]
@@ -155,8 +149,6 @@ namespace NumericalData.Tests
             var error = Assert.Throws<FormatException>(() => ReadGridFile(text));
             Assert.Contains(message, error.Message);
         }
-
-        #endregion
 
         /// <summary>
         /// Leaves out 2 * order points at each end, as the charts do.

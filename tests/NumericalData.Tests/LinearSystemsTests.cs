@@ -123,8 +123,6 @@ namespace NumericalData.Tests
 
         #endregion
 
-        #region Jobs
-
         [Fact]
         public void Fill_EachGeneratorHasItsDefiningProperty()
         {
@@ -273,10 +271,6 @@ namespace NumericalData.Tests
             Assert.Empty(StatisticsContainer.GetAvgValuesFromStatTuple(outcome.Result[0][0]));
         }
 
-        #endregion
-
-        #region Rules
-
         [Theory]
         [InlineData("Yakobi Method", 0, 1, 1, 0, 1000)]   // zero on the diagonal
         [InlineData("Yakobi Method", 1, 2, 2, 1, 10)]     // residual grows over the iterations
@@ -328,7 +322,5 @@ namespace NumericalData.Tests
             Assert.Throws<DimentionsMismatchException>(() =>
                 new SLAE(MatrixGenerators<SquareMatrix>.IdentityMatrix(3), new Vector(new[] { 1.0, 2.0 })));
         }
-
-        #endregion
     }
 }
