@@ -205,7 +205,7 @@ namespace WPFSolution.UserControls
 		private void MaximumIterationsTextBox_LostFocus(object sender, RoutedEventArgs e)
 		{
 			if (maximumIterationsTextBox != null)
-				maximumIterationsTextBox.Text = (GetMaximumIterations()).ToString();
+				maximumIterationsTextBox.Text = GetMaximumIterations().ToString();
 		}
 
 		private void Button_Click(object sender, RoutedEventArgs e)

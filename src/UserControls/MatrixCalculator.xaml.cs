@@ -45,7 +45,7 @@ namespace WPFSolution.UserControls
         public static readonly DependencyProperty IsBusyProperty =
                         DependencyProperty.Register("IsBusy",
                         typeof(bool), typeof(MatrixCalculator),
-                        new PropertyMetadata((bool)false));
+                        new PropertyMetadata(false));
         #endregion //Dependency Properties
 
         #region Properties

@@ -55,11 +55,9 @@ namespace WPFSolution.UserControls
         #region Solve Method
         private void InitializeSolveMethod(CauchyProblemContainer container)
         {
-            IAsyncSolvable solvable = new SevenOrderFelbergMethod(container);
-
-            //it's correct to cast to AdaptiveAsync, because SeventhOrderFelberg implements both IAsyncSolvable and IAdaptiveAsyncSolvable
-            _asyncSolvable = solvable;       
-            _adaptiveAsyncSolvable = (IAdaptiveAsyncSolvable)solvable;
+            SevenOrderFelbergMethod solvable = new SevenOrderFelbergMethod(container);
+            _asyncSolvable = solvable;
+            _adaptiveAsyncSolvable = solvable;
         }
         #endregion
         #region GUI

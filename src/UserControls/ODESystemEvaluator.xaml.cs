@@ -23,7 +23,7 @@ namespace WPFSolution.UserControls
         }
 
         public static readonly DependencyProperty DimentionalityProperty =
-            DependencyProperty.Register(nameof(Dimentionality), typeof(System.Int32), typeof(ODESystemEvaluator), new PropertyMetadata(default(System.Int32)));
+            DependencyProperty.Register(nameof(Dimentionality), typeof(int), typeof(ODESystemEvaluator), new PropertyMetadata(default(int)));
 
         public ODESystemEvaluator()
         {
