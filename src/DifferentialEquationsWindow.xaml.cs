@@ -107,8 +107,7 @@ namespace WPFSolution
 		{
 			Int32 hash = sender.GetHashCode();
 			ProgressBar bar;
-			bool value = _progressBarDictionary.TryGetValue(hash, out bar);
-			if (value)
+			if (_progressBarDictionary.TryGetValue(hash, out bar))
 			{
 				bar.Visibility = Visibility.Collapsed;
 			}
@@ -118,8 +117,7 @@ namespace WPFSolution
 		{
 			Int32 hash = sender.GetHashCode();
 			ProgressBar bar;
-			bool value = _progressBarDictionary.TryGetValue(hash, out bar);
-			if (value == true)
+			if (_progressBarDictionary.TryGetValue(hash, out bar))
 			{
 				// A bar collapsed by completion is shown again if progress is reported later.
 				if (bar.Visibility == Visibility.Collapsed)

@@ -19,20 +19,19 @@ namespace WPFSolution.CommonOperations
 		{
 			if (source != null)
 			{
-				double d;
+				double value;
 				// TryParse uses the current culture, so "1.5" may fail where the comma is the
 				// decimal separator.
-				bool b = double.TryParse(source.Text, out d);
 				// Both bounds are inclusive. A parse failure or a value outside them writes
 				// errorValue back into the box, so the user sees what was used.
-				if (b == false || d > maxValue || d < minValue)
+				if (!double.TryParse(source.Text, out value) || value > maxValue || value < minValue)
 				{
 					source.Text = errorValue.ToString();
 					return errorValue;
 				}
 				else
 				{
-					return d;
+					return value;
 				}
 			}
 			else
@@ -52,16 +51,15 @@ namespace WPFSolution.CommonOperations
 		{
 			if (source != null)
 			{
-				int d;
-				bool b = int.TryParse(source.Text, out d);
-				if (b == false || d > maxValue || d < minValue)
+				int value;
+				if (!int.TryParse(source.Text, out value) || value > maxValue || value < minValue)
 				{
 					source.Text = errorValue.ToString();
 					return errorValue;
 				}
 				else
 				{
-					return d;
+					return value;
 				}
 			}
 			else

@@ -154,8 +154,7 @@ namespace WPFSolution.UserControls
             List<double> startPoints = systemEvaluator.GetSystemStartValues();
 
             // The interval is read again from the text boxes, not taken from StartStep.
-            CauchyProblemContainer container = new CauchyProblemContainer(equations, startPoints, GetIntStart(), GetIntStop());
-            return container;
+            return new CauchyProblemContainer(equations, startPoints, GetIntStart(), GetIntStop());
         }
 
 

@@ -154,11 +154,9 @@ namespace WPFSolution.UserControls
 
         private ExpressionContainer FindInHistory(string key)
         {
-            ExpressionContainer expressionContainer =
-                (from container in _history
-                 where container.Key == key
-                 select container.Value).FirstOrDefault();
-            return expressionContainer;
+            return (from container in _history
+                    where container.Key == key
+                    select container.Value).FirstOrDefault();
         }
 
         private void CreateNewHistoryItem(ExpressionContainer exp)
@@ -232,9 +230,8 @@ namespace WPFSolution.UserControls
 
         private bool TryLoadFromTextBox(ref ExpressionContainer expression)
         {
-            string f = expressionTextBox.Text;
             foreach (var exp in _history)
-                if (exp.Value.Expression == f)
+                if (exp.Value.Expression == expressionTextBox.Text)
                 {
                     expression = exp.Value;
                     return expression.IsValid;

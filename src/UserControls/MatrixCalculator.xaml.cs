@@ -611,17 +611,13 @@ namespace WPFSolution.UserControls
             int iterations = GetMaximumIterations();
             bool startAtZero = StartVectorIsZeroCheckBox.IsChecked.GetValueOrDefault(false);
 
-            Action<DiagnosticsAnswer> onAnswersObtained = AnswerObtained;
-            Action<Exception> onObtainingException = AnswerObtainingException;
-            Action<OperationCanceledException> onCalculationCanceled = CalculationCanceled;
-
             IAsyncSolvable<DiagnosticsAnswer> method = MethodsComboBox.SelectedMethod;
             // With no method selected, nothing starts and the status stays as it is.
             if (method != null)
             {
                 method.AsyncSolve(system, GetAccuracy(), startAtZero,
-                               iterations, onAnswersObtained, onObtainingException,
-                               onCalculationCanceled);
+                               iterations, AnswerObtained, AnswerObtainingException,
+                               CalculationCanceled);
                 // The busy status is set after AsyncSolve returns; the callbacks each reset it
                 // with ChangeStatus("").
                 ChangeStatus("Calculating Result");
