@@ -16,14 +16,14 @@ namespace WPFSolution.Converters
 		{
 			// Round-trips through the value's string form, so the parse follows the current
 			// culture.
-			var value1 = double.Parse(value.ToString());
+			var number = double.Parse(value.ToString());
 			// A remainder of zero marks a whole number; 2.5 gets an empty label and 3.0 is
 			// labelled 3.
-			if ((value1 % 1) != 0)
+			if ((number % 1) != 0)
 			{
 				return string.Empty;
 			}
-			return value1;
+			return number;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -42,13 +42,13 @@ namespace WPFSolution.Converters
         {
             // Parses as int, so a non-integer input throws instead of reaching the remainder
             // check.
-            var dValue = int.Parse(value.ToString());
+            var number = int.Parse(value.ToString());
             // Any int modulo 1 is 0, so this branch is never taken.
-            if ((dValue % 1) > 0)
+            if ((number % 1) > 0)
             {
                 return string.Empty;
             }
-            return dValue;
+            return number;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -179,7 +179,7 @@ namespace WPFSolution.UserControls
                                FontWeight = FontWeights.Bold
                            };
             // Double-clicking an entry recalls it through Historiate.
-            item.MouseDoubleClick += historyItem_MouseDown;
+            item.MouseDoubleClick += historyItem_MouseDoubleClick;
             historyContainer.Items.Add(item);
         }
 
@@ -187,7 +187,7 @@ namespace WPFSolution.UserControls
 
         #region Evaluate expression
 
-        private void historyItem_MouseDown(object sender, MouseButtonEventArgs e)
+        private void historyItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var item = (ListBoxItem) sender;
             var container = FindInHistory(item.Tag.ToString());

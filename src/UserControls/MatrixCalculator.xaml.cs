@@ -373,23 +373,23 @@ namespace WPFSolution.UserControls
         /// <returns>True - success. False - fail</returns>
         private bool GetSystemFromFile(ref SquareMatrix matr, ref Vector vec, ref int dimention)
         {
-            using (System.Windows.Forms.OpenFileDialog sfd = new System.Windows.Forms.OpenFileDialog())
+            using (System.Windows.Forms.OpenFileDialog openFile = new System.Windows.Forms.OpenFileDialog())
             {
-                sfd.AutoUpgradeEnabled = true;
-                sfd.CheckFileExists = true;
-                sfd.CheckPathExists = true;
-                sfd.Title = "Load File With System";
-                sfd.DefaultExt = ".txt, .csv";
-                sfd.Filter = "Text files|*.txt";
+                openFile.AutoUpgradeEnabled = true;
+                openFile.CheckFileExists = true;
+                openFile.CheckPathExists = true;
+                openFile.Title = "Load File With System";
+                openFile.DefaultExt = ".txt, .csv";
+                openFile.Filter = "Text files|*.txt";
 
-                System.Windows.Forms.DialogResult result = sfd.ShowDialog();
+                System.Windows.Forms.DialogResult result = openFile.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
                     try
                     {
                         // Any parse or IO failure is shown to the user and reported as false, so
                         // the caller can restore the ready status.
-                        FileOperations.LoadMatrixAndVectorFromFile(sfd.FileName, ref matr, ref vec);
+                        FileOperations.LoadMatrixAndVectorFromFile(openFile.FileName, ref matr, ref vec);
                         dimention = matr.Dimention;
                         // The slider is moved to match the loaded size so that later resizes start
                         // from the dimension the file actually has.
@@ -627,21 +627,21 @@ namespace WPFSolution.UserControls
         /// <summary>
         /// Handles case when answer was obtained from solver
         /// </summary>
-        /// <param name="param">DiagnosticsAnswer from solver</param>
-        private void AnswerObtained(DiagnosticsAnswer param)
+        /// <param name="answer">DiagnosticsAnswer from solver</param>
+        private void AnswerObtained(DiagnosticsAnswer answer)
         {
             //changing GUI:
             ChangeStatus("");
             // Callbacks change UI elements, so they must be invoked on the UI thread.
-            AnswerGroupBox.SetAnswer(param, true);
+            AnswerGroupBox.SetAnswer(answer, true);
             AnswerGroupBox.Visibility = Visibility.Visible;
         }
 
         /// <summary>
         /// Handles case when IAsyncSolvable thrown new Exception
         /// </summary>
-        /// <param name="param">Exception</param>
-        private void AnswerObtainingException(Exception param)
+        /// <param name="exc">Exception</param>
+        private void AnswerObtainingException(Exception exc)
         {
             //updating GUI:
             ChangeStatus("");
@@ -656,8 +656,8 @@ namespace WPFSolution.UserControls
         /// Handles case when calculation of SLAE was canceled
         /// by user or application
         /// </summary>
-        /// <param name="param"></param>
-        private void CalculationCanceled(OperationCanceledException param)
+        /// <param name="exc"></param>
+        private void CalculationCanceled(OperationCanceledException exc)
         {
         }
         #endregion //Control's Handlers
