@@ -4,6 +4,7 @@ using NumericalData.Interpolation.Data.Methods;
 using WPFSolution.CommonOperations;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.DataVisualization.Charting;
 using GraphEntities;
 using Point = GraphEntities.Point;
 
@@ -72,13 +73,13 @@ namespace WPFSolution.UserControls
             Style linePointEmpty = (Style) FindResource("chartLineDataEmptyPoint"); 
 
             //adjust style for NaturalData points line OR SPECIFIC DATAPOINT LINE
-            _natDataPointStyle = new Style(typeof(System.Windows.Controls.DataVisualization.Charting.LineDataPoint), linePointEmpty);
+            _natDataPointStyle = new Style(typeof(LineDataPoint), linePointEmpty);
             // Both styles derive from the "chartLineDataEmptyPoint" resource; FindResource throws
             // if it cannot be found. Green marks exact values.
             _natDataPointStyle.Setters.Add(new Setter(ContentControl.BackgroundProperty, Brushes.Green));
 
             //adjust style for Interpolateted points line OR SPECIFIC DATAPOINT LINE
-            _interpolDataPointStyle = new Style(typeof(System.Windows.Controls.DataVisualization.Charting.LineDataPoint), linePointEmpty);
+            _interpolDataPointStyle = new Style(typeof(LineDataPoint), linePointEmpty);
             // Red marks interpolated values, and the mistake chart reuses this style too.
             _interpolDataPointStyle.Setters.Add(new Setter(ContentControl.BackgroundProperty, Brushes.Red));
         }

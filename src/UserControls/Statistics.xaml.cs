@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Controls.DataVisualization.Charting;
 using WPFSolution.CommonOperations;
 using NumericalData.Base;
 using NumericalData.SolvationMethods;
@@ -346,7 +347,7 @@ namespace WPFSolution.UserControls
             string propertyName = StatisticsContainer.GetPropNameFromStatTuple(allstats[0][viewingPropertyIndex]);
 
             TabItem tab = CreateNewTabWithChart(propertyName);
-            var chart = tab.Content as System.Windows.Controls.DataVisualization.Charting.Chart;
+            var chart = tab.Content as Chart;
 
             FillChartWithStatistics(chart, allstats, viewingPropertyIndex);
 
@@ -358,24 +359,24 @@ namespace WPFSolution.UserControls
             var newTab = new TabItem();
             newTab.Header = name;
 
-            var chart = new System.Windows.Controls.DataVisualization.Charting.Chart();
+            var chart = new Chart();
             chart.Background = (System.Windows.Media.Brush)Resources.FindName("chartGraphBackGroundBrush");
             chart.ChartAreaStyle = (Style)FindName("chartAreaStyle");
             chart.Title = name + "/Dimention Dependence";
             chart.Axes.Add(
-                new System.Windows.Controls.DataVisualization.Charting.LinearAxis()
+                new LinearAxis()
                     {
                         AxisLabelStyle = (Style)Resources.FindName("NumericAxisLabel"),
                         Orientation =
-                            System.Windows.Controls.DataVisualization.Charting.AxisOrientation.X,
+                            AxisOrientation.X,
                         Title = "Dimentions",
                         ShowGridLines = true
 
                     });
             chart.Axes.Add(
-                new System.Windows.Controls.DataVisualization.Charting.LinearAxis()
+                new LinearAxis()
                     {
-                        Orientation = System.Windows.Controls.DataVisualization.Charting.AxisOrientation.Y,
+                        Orientation = AxisOrientation.Y,
                         ShowGridLines = true,
                         Title = "Average " + name
                     });
@@ -385,7 +386,7 @@ namespace WPFSolution.UserControls
             return newTab;
         }
 
-        private void FillChartWithStatistics(System.Windows.Controls.DataVisualization.Charting.Chart chart, StatisticsContainer[] allstats, int viewingPropertyIndex)
+        private void FillChartWithStatistics(Chart chart, StatisticsContainer[] allstats, int viewingPropertyIndex)
         {
             foreach (StatisticsContainer statisticsContainer in allstats)
             {
@@ -404,7 +405,7 @@ namespace WPFSolution.UserControls
             }
         }
 
-        private void DrawLines(System.Windows.Controls.DataVisualization.Charting.Chart chart, StatisticsContainer statisticsContainer, int viewingPropertyIndex)
+        private void DrawLines(Chart chart, StatisticsContainer statisticsContainer, int viewingPropertyIndex)
         {
             Points avgValues = StatisticsContainer.GetAvgValuesFromStatTuple(statisticsContainer[viewingPropertyIndex]);
 
@@ -420,7 +421,7 @@ namespace WPFSolution.UserControls
                 }
         }
 
-        private void AddVarianceLines(System.Windows.Controls.DataVisualization.Charting.Chart chart, Points avgValues, Points dispValues, string propertyName)
+        private void AddVarianceLines(Chart chart, Points avgValues, Points dispValues, string propertyName)
         {
             var first = new Points();
             var second = new Points();
@@ -440,9 +441,9 @@ namespace WPFSolution.UserControls
             AddLineToTheChart(chart, second, propertyName + " Variance");
         }
 
-        private void AddLineToTheChart(System.Windows.Controls.DataVisualization.Charting.Chart chart, Points data, string legend)
+        private void AddLineToTheChart(Chart chart, Points data, string legend)
         {
-            var line = new System.Windows.Controls.DataVisualization.Charting.LineSeries()
+            var line = new LineSeries()
                            {
                                Title = legend,
                                IndependentValueBinding = new Binding("X"),
